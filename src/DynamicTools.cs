@@ -283,7 +283,7 @@ namespace RaldaNo
                 else if (type == typeof(string)) return value;
                 else if ((type == typeof(long)) || (type == typeof(long?))) return Convert.ToInt64(value);
                 else if ((type == typeof(int)) || (type == typeof(int?))) return Convert.ToInt32(value);
-                else if ((type == typeof(short)) || (type == typeof(short?))) return Convert.ToInt32(value);
+                else if ((type == typeof(short)) || (type == typeof(short?))) return Convert.ToInt16(value);
                 else if ((type == typeof(double)) || (type == typeof(double?))) return Convert.ToDouble(value);
                 else if ((type == typeof(decimal)) || (type == typeof(decimal?))) return Convert.ToDecimal(value);
                 else if ((type == typeof(bool)) || (type == typeof(bool?))) return Convert.ToBoolean(value);
