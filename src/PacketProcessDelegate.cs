@@ -3,7 +3,7 @@ using System.Collections;
 namespace RaldaNo
 {
     /// <summary>
-    /// Receives the rows collected so far by DynamicTools.AddFromReader before the list is cleared.
+    /// Receives each packet of rows collected by DynamicTools.AddFromReader.
     /// </summary>
     public delegate void PacketProcessDelegate(IList collection);
 }
