@@ -90,6 +90,7 @@ namespace RaldaNo
                     gr = Graphics.FromImage(selour);
                     gr.DrawImage(image, new Rectangle(0, 0, w3, h3), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, darknessAttributes);
                     gr.DrawImage(image, new Rectangle(m, m, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
+                    darknessAttributes.Dispose();
                     break;
                 // Only m is added, not 2m: a shadow copy sits 3 pixels down and right, and the
                 // original is drawn at the origin over it.
@@ -115,6 +116,7 @@ namespace RaldaNo
                     gr = Graphics.FromImage(selour);
                     gr.DrawImage(image, new Rectangle(m, m, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, transparentAttributes);
                     gr.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
+                    transparentAttributes.Dispose();
 
                     break;
             }
@@ -178,6 +180,7 @@ namespace RaldaNo
                     gr = Graphics.FromImage(selour);
                     gr.DrawImage(image, new Rectangle(0, 0, w3, h3), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, darknessAttributes);
                     gr.DrawImage(image, new Rectangle(m, m, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
+                    darknessAttributes.Dispose();
                     break;
                 case IconStyleEnum.PictureSelectedTransparent:
                     m = 3;
@@ -198,6 +201,7 @@ namespace RaldaNo
                     gr = Graphics.FromImage(selour);
                     gr.DrawImage(image, new Rectangle(m, m, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, transparentAttributes);
                     gr.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
+                    transparentAttributes.Dispose();
 
                     break;
             }
@@ -227,7 +231,9 @@ namespace RaldaNo
         {
             if (image == null) image = CreateDefaultBitmap();
 
-            // Without a badge image, the star from the project resources is used.
+            // Without a badge image, the star from the project resources is used, and disposed
+            // once drawn.
+            bool ownWarningImage = warningImage == null;
             if (warningImage == null) warningImage = Properties.Resources.star;
 
             int imWidth = image.Width;
@@ -284,6 +290,7 @@ namespace RaldaNo
                 g.DrawImage(image, 0, 0, imWidth, imHeight);
                 g.DrawImage(warningImage, x, y, wWidth, wHeight);
             }
+            if (ownWarningImage) warningImage.Dispose();
 
             return selour;
         }
@@ -297,7 +304,8 @@ namespace RaldaNo
         {
             // The badge lands on the framed bitmap, so its 2-pixel gap is measured from the
             // frame's outer edge.
-            return CreateWarningBitmap(CreateSelectedBitmap(image));
+            using (var selected = CreateSelectedBitmap(image))
+                return CreateWarningBitmap(selected);
         }
 
         /// <summary>
@@ -369,10 +377,10 @@ namespace RaldaNo
                     g.FillRectangle(brush, 0, 0, w, h);
                     if (borderPen != null)
                     {
-                        // The border box is w minus the pen width plus 1 wide, so a 1-pixel pen
-                        // gives a box of w and a 3-pixel pen one of w - 2; height follows the same
-                        // rule.
-                        g.DrawRectangle(borderPen, 0, 0, w - borderPen.Width + 1, h - borderPen.Width + 1);
+                        // The border box is w minus half of one more than the pen width, so a
+                        // 1-pixel pen gives a box of w - 1 and a 3-pixel pen one of w - 2; height
+                        // follows the same rule.
+                        g.DrawRectangle(borderPen, 0, 0, w - (borderPen.Width + 1) / 2, h - (borderPen.Width + 1) / 2);
                     }
                 }
             }
@@ -391,7 +399,7 @@ namespace RaldaNo
                     if (borderPen != null)
                     {
                         // Sized the same way as the rectangle border.
-                        g.DrawEllipse(borderPen, 0, 0, w - borderPen.Width + 1, h - borderPen.Width + 1);
+                        g.DrawEllipse(borderPen, 0, 0, w - (borderPen.Width + 1) / 2, h - (borderPen.Width + 1) / 2);
                     }
                 }
             }

@@ -264,10 +264,9 @@ namespace RaldaNo
 			var bk = DrawShape(shape, size1, color, true);
 			using (var gra = Graphics.FromImage(bk))
 			{
-				var wk = DrawShape( shape, size2, Color.White, true );
-				// For size1 20 and size2 12 the inner shape is drawn at (4,4). The inner bitmap wk
-				// is never disposed here.
-				gra.DrawImage( wk, (size1 - size2) / 2, (size1 - size2) / 2 );
+				using (var wk = DrawShape( shape, size2, Color.White, true ))
+					// For size1 20 and size2 12 the inner shape is drawn at (4,4).
+					gra.DrawImage( wk, (size1 - size2) / 2, (size1 - size2) / 2 );
                 
             }
             // The pixels left untouched around the shapes are already fully transparent.

@@ -42,8 +42,8 @@ namespace RaldaNo
 
         /// <summary>
         /// Strings default to empty instead of null. Other reference types give null, and value
-        /// types give their boxed default, cached per type. The cache is read and written without a
-        /// lock.
+        /// types give their boxed default, cached per type. The cache is read and written under a
+        /// lock, because batched mapping converts rows on several threads at once.
         /// </summary>
         public static object GetDefaultValue(Type targetType)
         {
@@ -51,12 +51,15 @@ namespace RaldaNo
 
             if (!targetType.IsValueType) return null;
 
-            if (m_DefaultValues.ContainsKey(targetType)) return m_DefaultValues[targetType];
+            lock (m_DefaultValues)
+            {
+                if (m_DefaultValues.ContainsKey(targetType)) return m_DefaultValues[targetType];
 
-            var result = Activator.CreateInstance(targetType);
-            m_DefaultValues[targetType] = result;
+                var result = Activator.CreateInstance(targetType);
+                m_DefaultValues[targetType] = result;
 
-            return result;
+                return result;
+            }
         }
 
         /// <summary>
@@ -112,7 +115,10 @@ namespace RaldaNo
             }
 
             if (stepProcessor != null && collection.Count > 0)
+            {
                 stepProcessor.Invoke(collection);
+                collection.Clear();
+            }
 
             return true;
         }
@@ -314,8 +320,9 @@ namespace RaldaNo
         }
 
         /// <summary>
-        /// Parses colour text as "transparent", a hex string containing "ff", dot-separated R.G.B
-        /// or A.R.G.B numbers, or a KnownColor name. Empty or unparsable input gives Color.Empty.
+        /// Parses colour text as "transparent", a hex string containing "ff" in either case,
+        /// dot-separated R.G.B or A.R.G.B numbers, or a KnownColor name. Empty or unparsable input
+        /// gives Color.Empty.
         /// </summary>
         public static Color FromDbToColorConverter(object value)
         {
@@ -328,7 +335,7 @@ namespace RaldaNo
             {
                 if (valueString.ToLower().Equals("transparent"))
                     return Color.FromArgb(0, 255, 255, 255);
-                else if (valueString.IndexOf("ff") > -1)
+                else if ((valueString.ToLower().IndexOf("ff") > -1) && valueString.All(Uri.IsHexDigit))
                     return ColorTranslator.FromHtml("#" + valueString);
                 else if (valueString.IndexOf(".") > -1)
                 {

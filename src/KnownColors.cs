@@ -72,7 +72,7 @@ namespace RaldaNo
             {
                 if (valueString.ToLower().Equals("transparent"))
                     return Color.FromArgb(0, 255, 255, 255);
-                else if (valueString.IndexOf("ff") > -1)
+                else if ((valueString.ToLower().IndexOf("ff") > -1) && valueString.All(Uri.IsHexDigit))
                     return ColorTranslator.FromHtml("#" + valueString);
                 else if (valueString.IndexOf(".") > -1)
                 {

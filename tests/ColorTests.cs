@@ -24,6 +24,8 @@ namespace RaldaNo.Tests
                 Assert.Equal(Color.FromArgb(1, 2, 3).ToArgb(), parse("1.2.3").ToArgb());
                 Assert.Equal(Color.FromArgb(10, 1, 2, 3).ToArgb(), parse("10.1.2.3").ToArgb());
                 Assert.Equal(Color.Navy, parse("navy"));
+                Assert.Equal(Color.LemonChiffon, parse("LemonChiffon"));
+                Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), parse("FF0000").ToArgb());
                 foreach (var bad in new object[] { null, " ", 5, "1.2", "300.0.0", "nocolour" })
                 {
                     Assert.Equal(Color.Empty, parse(bad));

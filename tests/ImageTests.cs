@@ -110,6 +110,8 @@ namespace RaldaNo.Tests
             var rectangle = BitmapTools.CreateRectangle(10, 10, Color.Lime, Pens.Black);
             AssertPixel(Color.Black, rectangle, 0, 0);
             AssertPixel(Color.Lime, rectangle, 5, 5);
+            AssertPixel(Color.Black, rectangle, 9, 5);
+            AssertPixel(Color.Black, BitmapTools.CreateEllipse(10, 10, Color.Lime, Pens.Black), 9, 5);
             var ellipse = BitmapTools.CreateEllipse(10, 10, Color.Lime);
             AssertPixel(Color.Lime, ellipse, 5, 5);
             Assert.Equal(0, ellipse.GetPixel(0, 0).A);

@@ -147,6 +147,7 @@ namespace RaldaNo.Tests
             var collection = new List<Row>();
             DynamicTools.AddFromReader(collection, typeof(Row), Reader(5), c => packets.Add(c.Cast<Row>().Select(r => r.Id).ToArray()), 2);
             Assert.Equal(new[] { new[] { 1, 2 }, new[] { 3, 4 }, new[] { 5 } }, packets);
+            Assert.Empty(collection);
 
             Assert.False(DynamicTools.AddFromReader(collection, typeof(Row), null));
             Assert.False(DynamicTools.AddFromReader(collection, typeof(Row), new DataTable().CreateDataReader()));
