@@ -41,7 +41,7 @@ namespace RaldaNo
             // m is the margin added around the image on each side, except in the transparent
             // style, where it is the shadow offset.
             int m;
-            Bitmap selour = null;
+            Bitmap result = null;
             Graphics gr = null;
 
             if (image == null) image = CreateDefaultBitmap();
@@ -55,8 +55,8 @@ namespace RaldaNo
                     m = 3;
                     int w1 = image.Width + m * 2;
                     int h1 = image.Height + m * 2;
-                    selour = new Bitmap(w1, h1);
-                    gr = Graphics.FromImage(selour);
+                    result = new Bitmap(w1, h1);
+                    gr = Graphics.FromImage(result);
                     gr.DrawRectangle(Pens.Black, 0, 0, w1 - 1, h1 - 1);
                     gr.DrawRectangle(Pens.White, 1, 1, w1 - 3, h1 - 3);
                     gr.DrawRectangle(Pens.Red, 2, 2, w1 - 5, h1 - 5);
@@ -68,8 +68,8 @@ namespace RaldaNo
                     m = 5;
                     int w2 = image.Width + m * 2;
                     int h2 = image.Height + m * 2;
-                    selour = new Bitmap(w2, h2);
-                    gr = Graphics.FromImage(selour);
+                    result = new Bitmap(w2, h2);
+                    gr = Graphics.FromImage(result);
                     gr.FillRectangle(Brushes.Black, new Rectangle(0, 0, w2, h2));
                     gr.DrawRectangle(Pens.Red, 1, 1, w2 - 3, h2 - 3);
                     gr.DrawRectangle(Pens.White, 2, 2, w2 - 5, h2 - 5);
@@ -86,8 +86,8 @@ namespace RaldaNo
                     ImageAttributes darknessAttributes = new ImageAttributes();
                     darknessAttributes.SetGamma(0.05F);
 
-                    selour = new Bitmap(w3, h3);
-                    gr = Graphics.FromImage(selour);
+                    result = new Bitmap(w3, h3);
+                    gr = Graphics.FromImage(result);
                     gr.DrawImage(image, new Rectangle(0, 0, w3, h3), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, darknessAttributes);
                     gr.DrawImage(image, new Rectangle(m, m, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
                     darknessAttributes.Dispose();
@@ -112,18 +112,18 @@ namespace RaldaNo
 
                     transparentAttributes.SetColorMatrix(transparentMatrix);
 
-                    selour = new Bitmap(w4, h4);
-                    gr = Graphics.FromImage(selour);
+                    result = new Bitmap(w4, h4);
+                    gr = Graphics.FromImage(result);
                     gr.DrawImage(image, new Rectangle(m, m, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, transparentAttributes);
                     gr.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
                     transparentAttributes.Dispose();
 
                     break;
             }
-            // Any style not handled above leaves gr and selour null, so the method returns null.
+            // Any style not handled above leaves gr and result null, so the method returns null.
             if (gr != null) gr.Dispose();
 
-            return selour;
+            return result;
         }
         /// <summary>
         /// Create a Highlighted Icon
@@ -134,7 +134,7 @@ namespace RaldaNo
         public static Bitmap CreateHighlightedBitmap(Image image, IconStyleEnum style = IconStyleEnum.PictureSelect)
         {
             int m;
-            Bitmap selour = null;
+            Bitmap result = null;
             Graphics gr = null;
 
             if (image == null) image = CreateDefaultBitmap();
@@ -147,8 +147,8 @@ namespace RaldaNo
                     m = 3;
                     int w1 = image.Width + m * 2;
                     int h1 = image.Height + m * 2;
-                    selour = new Bitmap(w1, h1);
-                    gr = Graphics.FromImage(selour);
+                    result = new Bitmap(w1, h1);
+                    gr = Graphics.FromImage(result);
                     gr.DrawRectangle(Pens.Black, 0, 0, w1 - 1, h1 - 1);
                     gr.DrawRectangle(Pens.Blue, 1, 1, w1 - 3, h1 - 3);
                     gr.DrawRectangle(Pens.LightBlue, 2, 2, w1 - 5, h1 - 5);
@@ -158,8 +158,8 @@ namespace RaldaNo
                     m = 5;
                     int w2 = image.Width + m * 2;
                     int h2 = image.Height + m * 2;
-                    selour = new Bitmap(w2, h2);
-                    gr = Graphics.FromImage(selour);
+                    result = new Bitmap(w2, h2);
+                    gr = Graphics.FromImage(result);
                     // Unlike the selected variant, the dark blue frame is on the outermost pixel
                     // ring and the blue frame at inset 2.
                     gr.FillRectangle(Brushes.LightBlue, new Rectangle(0, 0, w2, h2));
@@ -176,8 +176,8 @@ namespace RaldaNo
                     ImageAttributes darknessAttributes = new ImageAttributes();
                     darknessAttributes.SetGamma(0.05F);
 
-                    selour = new Bitmap(w3, h3);
-                    gr = Graphics.FromImage(selour);
+                    result = new Bitmap(w3, h3);
+                    gr = Graphics.FromImage(result);
                     gr.DrawImage(image, new Rectangle(0, 0, w3, h3), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, darknessAttributes);
                     gr.DrawImage(image, new Rectangle(m, m, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
                     darknessAttributes.Dispose();
@@ -197,8 +197,8 @@ namespace RaldaNo
 
                     transparentAttributes.SetColorMatrix(transparentMatrix);
 
-                    selour = new Bitmap(w4, h4);
-                    gr = Graphics.FromImage(selour);
+                    result = new Bitmap(w4, h4);
+                    gr = Graphics.FromImage(result);
                     gr.DrawImage(image, new Rectangle(m, m, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, transparentAttributes);
                     gr.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
                     transparentAttributes.Dispose();
@@ -207,7 +207,7 @@ namespace RaldaNo
             }
             if (gr != null) gr.Dispose();
 
-            return selour;
+            return result;
         }
 
         /// <summary>
@@ -242,15 +242,11 @@ namespace RaldaNo
             int wWidth = warningImage.Width;
             int wHeight = warningImage.Height;
             int x;
-            int y = 0;
-
-            AnchorStyleEnum anchorMasked;
-
-            Bitmap selour;
+            int y;
 
             // Only the horizontal flags matter here; Left and Right together, or neither, fall to
             // the default and centre the badge.
-            anchorMasked = anchor & (AnchorStyleEnum.Left | AnchorStyleEnum.Right);
+            AnchorStyleEnum anchorMasked = anchor & (AnchorStyleEnum.Left | AnchorStyleEnum.Right);
             switch (anchorMasked)
             {
                 case AnchorStyleEnum.Left:
@@ -284,15 +280,15 @@ namespace RaldaNo
 
             // The result keeps the source size, so a badge larger than the image is clipped rather
             // than enlarging the canvas.
-            selour = new Bitmap(imWidth, imHeight);
-            using (Graphics g = Graphics.FromImage(selour))
+            Bitmap result = new Bitmap(imWidth, imHeight);
+            using (Graphics g = Graphics.FromImage(result))
             {
                 g.DrawImage(image, 0, 0, imWidth, imHeight);
                 g.DrawImage(warningImage, x, y, wWidth, wHeight);
             }
             if (ownWarningImage) warningImage.Dispose();
 
-            return selour;
+            return result;
         }
 
         /// <summary>
@@ -351,8 +347,8 @@ namespace RaldaNo
             w3 = Math.Max(w3, x2 + w2);
             h3 = Math.Max(h3, y2 + h2);
 
-            Bitmap selour = new Bitmap(w3, h3);
-            using (Graphics g = Graphics.FromImage(selour))
+            Bitmap result = new Bitmap(w3, h3);
+            using (Graphics g = Graphics.FromImage(result))
             {
                 g.DrawImage(firstImage, dx1, dy1, w1, h1);
                 g.DrawImage(secondImage, x2, y2, w2, h2);
@@ -364,13 +360,13 @@ namespace RaldaNo
                 }
             }
 
-            return selour;
+            return result;
         }
 
         public static Bitmap CreateRectangle(int w, int h, Color fillColor, Pen borderPen = null)
         {
-            Bitmap selour = new Bitmap(w, h);
-            using (Graphics g = Graphics.FromImage(selour))
+            Bitmap result = new Bitmap(w, h);
+            using (Graphics g = Graphics.FromImage(result))
             {
                 using (SolidBrush brush = new SolidBrush(fillColor))
                 {
@@ -385,13 +381,13 @@ namespace RaldaNo
                 }
             }
 
-            return selour;
+            return result;
         }
 
         public static Bitmap CreateEllipse(int w, int h, Color fillColor, Pen borderPen = null)
         {
-            Bitmap selour = new Bitmap(w, h);
-            using (Graphics g = Graphics.FromImage(selour))
+            Bitmap result = new Bitmap(w, h);
+            using (Graphics g = Graphics.FromImage(result))
             {
                 using (SolidBrush brush = new SolidBrush(fillColor))
                 {
@@ -404,7 +400,7 @@ namespace RaldaNo
                 }
             }
 
-            return selour;
+            return result;
         }
         /// <summary>
         /// The output is always square at newSize; non-square input is stretched to fit.
@@ -455,7 +451,7 @@ namespace RaldaNo
                 float emSize = gr.DpiY * font.SizeInPoints / 72.0f;
                 // Missing colours default to black text with a white halo; the centred position is
                 // nudged 1.5 pixels right and half a pixel down.
-                BitmapTools.RenderHaloText(gr, text, font.FontFamily, (int)font.Style, emSize, foreColor.HasValue ? foreColor.GetValueOrDefault() : Color.Black, backColor.HasValue ? backColor.GetValueOrDefault() : Color.White, new PointF((image.Width - size.Width + 1.0f) / 2.0f + 1.0f, (image.Height - size.Height + 1.0f) / 2.0f), haloSize);
+                BitmapTools.RenderHaloText(gr, text, font.FontFamily, (int)font.Style, emSize, foreColor ?? Color.Black, backColor ?? Color.White, new PointF((image.Width - size.Width + 1.0f) / 2.0f + 1.0f, (image.Height - size.Height + 1.0f) / 2.0f), haloSize);
             }
         }
 
