@@ -43,7 +43,7 @@ namespace RaldaNo
 					// label, if any, is drawn.
 					switch (shape)
 					{
-						case IconShapeEnum.Triangle:  // Tri\C3\A1ngulo:
+						case IconShapeEnum.Triangle:  // Triángulo
 							// Vertices are inset by one pixel so the one-pixel outline stays
 							// inside the bitmap; for size 16 the corners are (1,15), (15,15) and
 							// (8,1).
@@ -261,17 +261,17 @@ namespace RaldaNo
 		public static Bitmap DrawZoneShape( IconShapeEnum shape, int size1, int size2, Color color)
 		{
 			// Uses the unlabelled overload, so no text is drawn on either layer.
-			var bk = DrawShape(shape, size1, color, true);
-			using (var gra = Graphics.FromImage(bk))
+			var outerShape = DrawShape(shape, size1, color, true);
+			using (var gra = Graphics.FromImage(outerShape))
 			{
-				using (var wk = DrawShape( shape, size2, Color.White, true ))
+				using (var innerShape = DrawShape( shape, size2, Color.White, true ))
 					// For size1 20 and size2 12 the inner shape is drawn at (4,4).
-					gra.DrawImage( wk, (size1 - size2) / 2, (size1 - size2) / 2 );
+					gra.DrawImage( innerShape, (size1 - size2) / 2, (size1 - size2) / 2 );
                 
             }
             // The pixels left untouched around the shapes are already fully transparent.
-            bk.MakeTransparent(Color.Transparent);
-            return bk;
+            outerShape.MakeTransparent(Color.Transparent);
+            return outerShape;
 		}
 
 		/// <summary>
@@ -283,9 +283,9 @@ namespace RaldaNo
 			var bkImage = new Bitmap( bm.Width + 10, bm.Height + 10 );
 			using( var gg = Graphics.FromImage( bkImage ) )
 			{
-				using( var color1 = new SolidBrush( color ) )
+				using( var colorBrush = new SolidBrush( color ) )
 				{
-					gg.FillRectangle( color1, new Rectangle( 0, 0, bkImage.Width, bkImage.Height ) );
+					gg.FillRectangle( colorBrush, new Rectangle( 0, 0, bkImage.Width, bkImage.Height ) );
 					// DrawRectangle covers width + 1 pixels, so Width - 1 keeps the red frame on
 					// the last column and row.
 					gg.DrawRectangle( Pens.Red, 0, 0, bkImage.Width - 1, bkImage.Height - 1);
