@@ -49,12 +49,12 @@ namespace RaldaNo
         /// </summary>
         private static int ColorDistance(Color c1, Color c2)
         {
-            int x = c1.A - c2.A;
-            int y = c1.R - c2.R;
-            int z = c1.G - c2.G;
-            int q = c1.B - c2.B;
+            int alphaDiff = c1.A - c2.A;
+            int redDiff = c1.R - c2.R;
+            int greenDiff = c1.G - c2.G;
+            int blueDiff = c1.B - c2.B;
 
-            return (x * x) + (y * y) + (z * z) + (q * q);
+            return (alphaDiff * alphaDiff) + (redDiff * redDiff) + (greenDiff * greenDiff) + (blueDiff * blueDiff);
         }
 
         /// <summary>
