@@ -13,7 +13,7 @@ namespace RaldaNo
 {
 	public class AccessorCollection
 	{
-		private static readonly ILogWrapper m_Log = LogWrapperManager.GetLogWrapper(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType);
+		private static readonly ILogWrapper m_Log = LogWrapperManager.GetLogWrapper(MethodBase.GetCurrentMethod().DeclaringType);
 		public Type TargetType { get; }
 		public ObjectCreateMethod ObjectCreateMethod { get; }
 
@@ -86,26 +86,26 @@ namespace RaldaNo
 			{
 				if(itdReader.Aliases != null)
 				{
-					foreach(TDAlias al in itdReader.Aliases)
+					foreach(TDAlias alias in itdReader.Aliases)
 					{
 						int ordinal;
 						try
 						{
-							ordinal = reader.GetOrdinal(al.FieldAlias);
+							ordinal = reader.GetOrdinal(alias.FieldAlias);
 						}
 						catch
 						{
 							try
 							{
-								ordinal = reader.GetOrdinal(al.FieldName);
+								ordinal = reader.GetOrdinal(alias.FieldName);
 							}
 							catch
 							{
-								m_Log.ErrorFormat("Could not GetOrdinal for {0} ... ignoring", al);
+								m_Log.ErrorFormat("Could not GetOrdinal for {0} ... ignoring", alias);
 								continue;
 							}
 						}
-						accessors[ordinal] = GetAccessor(al.FieldAlias, true);
+						accessors[ordinal] = GetAccessor(alias.FieldAlias, true);
 					}
 				}
 			}

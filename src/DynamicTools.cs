@@ -202,8 +202,8 @@ namespace RaldaNo
 
             var result = new List<byte[]>();
 
-            var accessor = GetAccessorCollection(elementType);
-            var properties = accessor.GetProperties(reader);
+            var accessorCollection = GetAccessorCollection(elementType);
+            var properties = accessorCollection.GetProperties(reader);
 
             var tasks = new List<Task>();
             var records = new List<object[]>();
@@ -219,9 +219,9 @@ namespace RaldaNo
                 {
                     // GetValues needs a new array for each row, because the buffered arrays are
                     // held until their batch is mapped.
-                    var rows = new object[reader.FieldCount];
-                    reader.GetValues(rows);
-                    records.Add(rows);
+                    var rowValues = new object[reader.FieldCount];
+                    reader.GetValues(rowValues);
+                    records.Add(rowValues);
                 }
 
                 // A batch is emitted when it is full, or at end of data when rows remain. A
@@ -235,17 +235,16 @@ namespace RaldaNo
                     Task<List<object[]>> task = Task.Factory.StartNew(() => records.ToList());
                     Task continuation = task.ContinueWith(t =>
                     {
-                        List<T> tmp = new List<T>();
+                        List<T> items = new List<T>();
                         foreach (var fieldValues in t.Result)
                         {
-                            T instance = (T)accessor.ObjectCreateMethod.CreateInstance();
+                            T instance = (T)accessorCollection.ObjectCreateMethod.CreateInstance();
 
                             foreach (var pair in properties)
                             {
                                 try
                                 {
-                                    var val = FromDbTypeConverter(pair.Value.PropertyType, fieldValues[pair.Key]);
-                                    pair.Value.Set(instance, val);
+                                    pair.Value.Set(instance, FromDbTypeConverter(pair.Value.PropertyType, fieldValues[pair.Key]));
                                 }
                                 catch (Exception ex)
                                 {
@@ -253,14 +252,14 @@ namespace RaldaNo
                                     throw;
                                 }
                             }
-                            tmp.Add(instance);
+                            items.Add(instance);
                         }
 
                         // Continuations can run at the same time, and List is not thread-safe, so
                         // the append is locked.
                         lock (listLocker)
                         {
-                            result.Add(serializeFunc(tmp, false));
+                            result.Add(serializeFunc(items, false));
                         }
                     });
 
